@@ -1,0 +1,9 @@
+namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Base
+{
+    /// <summary>
+    /// A non-excludable source file
+    /// </summary>
+    internal class NamespaceDoc
+    {
+    }
+}
