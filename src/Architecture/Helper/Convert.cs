@@ -6,9 +6,9 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Helper
     using System.Runtime.Serialization;
 	using System.Xml;
 	using System.Xml.XPath;
-    using Siemens.Siplace.Oib.Monitoring.Contracts.Data;
+    using Siemens.Valvirio.Oib.Monitoring.Contracts.Data;
     using System.ServiceModel.Dispatcher;
-    using Monitoring = Siemens.Siplace.Oib.Monitoring.Contracts.Data.Monitoring;
+    using Monitoring = Siemens.Valvirio.Oib.Monitoring.Contracts.Data.Monitoring;
 
     /// <summary>
     /// Converts monitoring data to and from XML with DataContractSerializer and tests it against

@@ -18,9 +18,9 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
     using Cyretix.As.Oib.Monitoring.Proxy.Business.Objects;
     using Cyretix.As.Oib.Monitoring.Proxy.Business.Types;
 
-    using Globals;
+    using static Globals;
 
-    using Data = Siemens.Siplace.Oib.Monitoring.Contracts.Data;
+    using Data = Siemens.Valvirio.Oib.Monitoring.Contracts.Data;
     using LogLevel = Cyretix.As.Oib.Common.Proxy.Logging.Logger.LogLevel;
 
     public class Monitoring : ProxyObjectBase<ISiplaceMonitoring>
@@ -34,7 +34,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
 
         private static int s_checkAliveFrequency;
 
-        public static TimeSpan ClearObjectCacheFrequency;
+        public static TimeSpan ClearObjectCacheFrequency = ProxyEndpointHelper.ClearObjectCacheFrequency;
         #endregion
 
         #region Fields        
@@ -1457,10 +1457,10 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
                         try
                         {
                             ISiplaceMonitoring client = this.GetProxy();
-                            Siemens.Siplace.Oib.Monitoring.Contracts.Data.Sis.Recipe resultRecipe = 
+                            Siemens.Valvirio.Oib.Monitoring.Contracts.Data.Sis.Recipe resultRecipe = 
                                 EndpointCache.DoReliableCall
                                 <
-                                    Siemens.Siplace.Oib.Monitoring.Contracts.Data.Sis.Recipe, ISiplaceMonitoring, Data.Monitoring.MonitoringReference>
+                                    Siemens.Valvirio.Oib.Monitoring.Contracts.Data.Sis.Recipe, ISiplaceMonitoring, Data.Monitoring.MonitoringReference>
                                 (
                                     ProxyEndpointHelperDictionaryKeys.Monitoring,
                                     this.Factory.Endpoint.Address.ToString(),
