@@ -1,6 +1,8 @@
 // Stand-in for the endpoint cache of the shared utilities assembly: runs a service call and logs a
-// communication failure with the endpoint it went to before throwing it on.
+// communication failure (under Mono a refused connection comes as a SocketException) with the endpoint it
+// went to before throwing it on.
 using System;
+using System.Net.Sockets;
 using System.ServiceModel;
 
 using Cyretix.As.Oib.Common.Proxy.Logging;
@@ -45,7 +47,7 @@ namespace Cyretix.As.Oib.Common.Utilities
             {
                 return call();
             }
-            catch (Exception ex) when (ex is CommunicationException || ex is TimeoutException)
+            catch (Exception ex) when (ex is CommunicationException || ex is TimeoutException || ex is SocketException)
             {
                 Logger.DoLog(Logger.LogLevel.Error, "EndpointCache[{0}]: call through {1} to '{2}' failed: {3}", key,
                     channel == null ? "?" : channel.Name, address, ex);
