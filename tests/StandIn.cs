@@ -28,6 +28,11 @@ internal static class StandIn
             "net.tcp://localhost:" + (subscriptionManagerPort == 0 ? NextPort() : subscriptionManagerPort) + "/SubscriptionManager");
     }
 
+    internal static Subscriber Subscriber(StandInService service)
+    {
+        return new Subscriber(new EndpointAddress(service.SubscriptionManagerEndpoint), new NetTcpBinding(SecurityMode.None));
+    }
+
     internal static Monitoring Connect(StandInService service)
     {
         return MonitoringManager.GetOrCreateInstance(new EndpointAddress(service.MonitoringEndpoint), new NetTcpBinding(SecurityMode.None));

@@ -142,7 +142,8 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
         }
 
         /// <summary>
-        /// Hands each item of a batch on as received data.
+        /// Hands each item of a batch on as received data; an item of a kind the batch reader does not know is
+        /// logged and left out.
         /// </summary>
         internal void OnBatchDataReceived(OibMessages.BatchSendRequest request)
         {
@@ -154,7 +155,18 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
 
             foreach (OibMessages.BatchItem item in request.Items)
             {
-                this.OnDataReceived(Helper.Convert.ToSiplaceDataFromMsg(item.Xml, item.RootName, item.Namespace), oidInfo);
+                ValvirioData.MonitoringData data;
+                try
+                {
+                    data = Helper.Convert.ToSiplaceDataFromMsg(item.Xml, item.RootName, item.Namespace);
+                }
+                catch (ArgumentException ex)
+                {
+                    Logger.DoLog(Logger.LogLevel.Warning, "{0}: left out batch item '{1}': {2}", this.GetType().Name, item.RootName, ex.Message);
+                    continue;
+                }
+
+                this.OnDataReceived(data, oidInfo);
             }
         }
 
