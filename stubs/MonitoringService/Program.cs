@@ -43,7 +43,10 @@ namespace MonitoringService
                     {
                         try
                         {
-                            Publisher.Publish(plant, service.SubscriptionManager, words.Skip(1).Select(Publisher.Read).ToList(), Console.Out);
+                            if (Publisher.Publish(plant, service.SubscriptionManager, words.Skip(1).Select(Publisher.Read).ToList(), Console.Out) == 0)
+                            {
+                                Console.WriteLine("No live subscription took the data");
+                            }
                         }
                         catch (Exception ex)
                         {
