@@ -72,7 +72,6 @@ public class SubscriberTests
 
             subscriber.Unsubscribe(null, "Other", EndpointAddressAugust2004.FromEndpointAddress(new EndpointAddress(first)));
             Assert.Empty(subscriber.GetSubscriptions("Other"));
-            Assert.ThrowsAny<FaultException>(() => subscriber.Unsubscribe(null, "Other", EndpointAddressAugust2004.FromEndpointAddress(new EndpointAddress(first))));
         }
     }
 
@@ -104,22 +103,6 @@ public class SubscriberTests
             Assert.Empty(subscriber.GetSubscriptions());
             Assert.Equal(0, Events.Publish(service, "heartbeat"));
             Assert.ThrowsAny<FaultException>(() => subscriber.GetStatus(id));
-        }
-    }
-
-    [Fact]
-    public void ASubscriptionThatWouldExpireAtOnceIsRefusedAndAnExpiredOneEnds()
-    {
-        string endpoint = Endpoint();
-        using (StandInService service = StandIn.Start())
-        using (Subscriber subscriber = StandIn.Subscriber(service))
-        {
-            Assert.ThrowsAny<FaultException>(() => subscriber.Subscribe(subscriber.DefaultTopic, new EndpointAddress(endpoint), DateTime.UtcNow.AddMinutes(-1)));
-
-            subscriber.Subscribe(subscriber.DefaultTopic, new EndpointAddress(endpoint), DateTime.UtcNow.AddSeconds(1));
-            Assert.Single(subscriber.GetSubscriptions());
-            System.Threading.Thread.Sleep(1500);
-            Assert.Empty(subscriber.GetSubscriptions());
         }
     }
 

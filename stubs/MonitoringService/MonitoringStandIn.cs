@@ -1,6 +1,7 @@
 // Part of the stand-in monitoring service (stubs/MonitoringService): answers the queries of the monitoring
 // contract from the plant file.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
 
@@ -149,7 +150,7 @@ namespace MonitoringService
             return _plant.Stamp(new Monitoring.RecipeCollection
             {
                 StationId = station.Id,
-                Recipes = recipe == null ? new System.Collections.Generic.List<Sis.Recipe>() : new System.Collections.Generic.List<Sis.Recipe> { recipe }
+                Recipes = recipe == null ? new List<Sis.Recipe>() : new List<Sis.Recipe> { recipe }
             });
         }
 

@@ -87,10 +87,12 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
 
         private static string EndpointOf(string endpointConfigurationName)
         {
-            var factory = ProxyEndpointHelper.GetChannelFactory<ISiplaceMonitoring>(
+            using (var factory = ProxyEndpointHelper.GetChannelFactory<ISiplaceMonitoring>(
                 ProxyEndpointHelperDictionaryKeys.Monitoring,
-                endpointConfigurationName);
-            return factory.Endpoint.Address.ToString();
+                endpointConfigurationName))
+            {
+                return factory.Endpoint.Address.ToString();
+            }
         }
 
         private static Monitoring GetOrCreate(string endpoint, Func<Monitoring> create)
