@@ -148,10 +148,26 @@ namespace Cyretix.As.Oib.WS.Eventing.Contracts.Data
     }
 
     /// <summary>
+    /// What carries an XPath filter: a subscription and the request for one.
+    /// </summary>
+    [DataContract(Namespace = Namespaces.Eventing)]
+    public abstract class Filtered
+    {
+        [DataMember]
+        public FilterData FilterData { get; set; }
+
+        public XPathMessageFilter Filter
+        {
+            get { return FilterData.ToFilter(FilterData); }
+            set { FilterData = FilterData.From(value); }
+        }
+    }
+
+    /// <summary>
     /// A subscription as the subscription manager keeps it.
     /// </summary>
     [DataContract(Namespace = Namespaces.Eventing)]
-    public class Subscription
+    public class Subscription : Filtered
     {
         [DataMember]
         public SubscriptionManager Manager { get; set; }
@@ -164,15 +180,6 @@ namespace Cyretix.As.Oib.WS.Eventing.Contracts.Data
 
         [DataMember]
         public Delivery Delivery { get; set; }
-
-        [DataMember]
-        public FilterData FilterData { get; set; }
-
-        public XPathMessageFilter Filter
-        {
-            get { return FilterData.ToFilter(FilterData); }
-            set { FilterData = FilterData.From(value); }
-        }
     }
 
     /// <summary>
@@ -200,22 +207,13 @@ namespace Cyretix.As.Oib.WS.Eventing.Contracts.Data
     }
 
     [DataContract(Namespace = Namespaces.Eventing)]
-    public class Subscribe
+    public class Subscribe : Filtered
     {
         [DataMember]
         public Delivery Delivery { get; set; }
 
         [DataMember]
         public Expires Expires { get; set; }
-
-        [DataMember]
-        public FilterData FilterData { get; set; }
-
-        public XPathMessageFilter Filter
-        {
-            get { return FilterData.ToFilter(FilterData); }
-            set { FilterData = FilterData.From(value); }
-        }
     }
 
     [DataContract(Namespace = Namespaces.Eventing)]
