@@ -64,7 +64,7 @@ namespace MonitoringService
         {
             foreach (MonitoringData data in items.OfType<MonitoringData>())
             {
-                data.HostName = plant.HostName;
+                plant.Stamp(data);
             }
 
             foreach (HeartBeat heartBeat in items.OfType<HeartBeat>())
