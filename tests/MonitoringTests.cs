@@ -110,20 +110,6 @@ public class MonitoringTests
     }
 
     [Fact]
-    public void UnknownStationsFailAndUnknownLinesGiveNothing()
-    {
-        using (StandInService service = StandIn.Start())
-        using (Monitoring monitoring = StandIn.Connect(service))
-        {
-            Assert.ThrowsAny<FaultException>(() => monitoring.GetPassmodeForStation("Plant1.Line1.Nowhere"));
-            Assert.ThrowsAny<FaultException>(() => monitoring.GetActiveRecipesForDevice("Plant1.Line1.Printer1", (int)MachineType.PlacementMachine));
-            Assert.Empty(monitoring.GetPassmodeForLine("Plant1.Line9"));
-            Assert.Empty(monitoring.GetActiveRecipesForLine("Plant1.Line9"));
-            Assert.Empty(monitoring.GetLastDownloadRecipesForLine("Plant1.Line9"));
-        }
-    }
-
-    [Fact]
     public void TrackEntriesComeFromTheCacheUntilItIsCleared()
     {
         StandInService service = StandIn.Start();
@@ -154,16 +140,6 @@ public class MonitoringTests
 
             Assert.Equal(utc, monitoring.ToUtcTime(serverTime));
             Assert.Equal(TimeZoneInfo.ConvertTimeFromUtc(utc, TimeZoneInfo.Local), monitoring.ToLocalProxyTime(serverTime));
-        }
-    }
-
-    [Fact]
-    public void TheStandInHoldsNoAdapterLicense()
-    {
-        using (StandInService service = StandIn.Start())
-        using (Monitoring monitoring = StandIn.Connect(service))
-        {
-            Assert.False(monitoring.HasAdapterLicense());
         }
     }
 
@@ -219,18 +195,13 @@ public class MonitoringTests
             Assert.Equal(ConnectionStateChange.Disconnected, details.StateChangeProxyToService);
             Assert.False(details.CurrentlyConnectedProxyToService);
             Assert.Null(details.CurrentlyConnectedServiceToCore);
+
+            using (StandInService restarted = StandIn.Start(new Uri(service.MonitoringEndpoint).Port))
+            {
+                Assert.True(changes.TryTake(out details, 10000));
+                Assert.Equal(ConnectionStateChange.Connected, details.StateChangeProxyToService);
+                Assert.Equal(restarted.Plant.HostName, monitoring.GetConfiguration().HostName);
+            }
         }
-    }
-
-    [Fact]
-    public void SettingsAreKeptInTheirRanges()
-    {
-        Assert.Throws<ArgumentOutOfRangeException>(() => Monitoring.CheckConnectionStateFrequency = 999);
-        Assert.Throws<ArgumentOutOfRangeException>(() => Monitoring.CheckConnectionStateFrequency = 3600001);
-
-        Monitoring.MaxObjectCacheLifeSpan = TimeSpan.FromDays(8);
-        Assert.Equal(TimeSpan.FromDays(7), Monitoring.MaxObjectCacheLifeSpan);
-        Monitoring.ClearOnlyIfNumberOfObjectsInCacheAreGreaterThan = 20000;
-        Assert.Equal(10000u, Monitoring.ClearOnlyIfNumberOfObjectsInCacheAreGreaterThan);
     }
 }

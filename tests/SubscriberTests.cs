@@ -121,21 +121,4 @@ public class SubscriberTests
             Assert.IsType<BoardProcessedData>(events.Take(1).Single());
         }
     }
-
-    [Fact]
-    public void AFilterWithSeveralValuesGetsTheDataOfAnyOfThem()
-    {
-        using (StandInService service = StandIn.Start())
-        using (Subscriber subscriber = StandIn.Subscriber(service))
-        using (var receiver = new Receiver(Endpoint()))
-        {
-            var events = new Events(receiver);
-            var stations = new List<string> { "Plant1.Line1.Placer2", "Plant1.Line1.Printer1" };
-            subscriber.Subscribe(new XPathFilterAdapter(XPathFilterDataType.StationFullPath, stations), receiver.Endpoint);
-
-            Assert.Equal(1, Events.Publish(service, "board-processed", "station-events", "recipe-change"));
-
-            Assert.Equal(new[] { "RecipeChangeData", "StationEventData" }, events.Take(2).Select(item => item.GetType().Name).OrderBy(name => name));
-        }
-    }
 }

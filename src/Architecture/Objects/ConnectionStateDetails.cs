@@ -1,5 +1,10 @@
 namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
 {
+    using System;
+    using System.Text;
+
+    using Cyretix.As.Oib.Common.Utilities;
+
     /// <summary>
     /// Possible values of a connection state change
     /// </summary>
@@ -25,14 +30,6 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
     /// Connection state change delegate
     /// </summary>
     public delegate void ConnectionStateChangedEvent(ConnectionStateDetails args);
-}
-
-namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
-{
-    using System;
-    using System.Text;
-
-    using Cyretix.As.Oib.Common.Utilities;
 
     /// <summary>
     /// The states of the connections proxy to service, service to application and service to core as one
