@@ -37,6 +37,17 @@ public class SubscriberTests
             Assert.Equal(first.SubscriptionManager.Identifier.Value, second.SubscriptionManager.Identifier.Value);
             Assert.Equal(new Uri(endpoint), second.Delivery.NotifyTo.Uri);
             Assert.Single(subscriber.GetSubscriptions());
+
+            DateTime later = new DateTime(2100, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            SubscribeResult renewed = subscriber.Subscribe(subscriber.DefaultTopic, new EndpointAddress(endpoint), later);
+            Assert.True(renewed.Existed);
+            Assert.Equal(later, renewed.Expires.Value.ToUniversalTime());
+            Assert.Equal(later, subscriber.GetSubscriptions().Single().Expires.ToUniversalTime());
+
+            SubscribeResult other = subscriber.Subscribe("Other", endpoint);
+            Assert.False(other.Existed);
+            Assert.Equal(new Uri(endpoint), subscriber.GetSubscriptions("Other").Single().Delivery.NotifyTo.Uri);
+            Assert.Equal(later, subscriber.GetSubscriptions(subscriber.DefaultTopic).Single().Expires.ToUniversalTime());
         }
     }
 

@@ -40,6 +40,9 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
         #region Fields        
         #region Synchronization roots
         private readonly object _connectionCheckLock;
+
+        // Keeps a poll from stopping or restarting the timer while OnDispose releases it.
+        private readonly object _checkConnectionStateTimerLock = new object();
         #endregion
         #endregion
 
@@ -278,15 +281,13 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             }
             catch (Exception ex)
             {
-                // The exception is passed as the first format argument here, so it fills the {0}
-                // placeholder in the log text.
                 Logger.DoLog(
                     LogLevel.Error,
-                    "Monitoring({0}, {1}, {2}): Got exception: ",
-                    ex,
+                    "Monitoring({0}, {1}, {2}): Got exception: {3}",
                     endpointAddress,
                     binding,
-                    alwaysCheckCoreConnection);
+                    alwaysCheckCoreConnection,
+                    ex);
                 throw;
             }
         }
@@ -1679,6 +1680,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
         /// </summary>
         protected override void OnDispose()
         {
+            lock (this._checkConnectionStateTimerLock)
             if (this._checkConnectionStateTimer != null)
             {
                 // Stop the timer and break the connection to the event handler
@@ -1725,7 +1727,12 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
         private void CheckConnectionStateTimerOnElapsed(object sender, ElapsedEventArgs elapsedEventArgs)
         {
             // Disable the time to avoid overlapping executions
-            this._checkConnectionStateTimer.Enabled = false;
+            lock (this._checkConnectionStateTimerLock)
+            {
+                // A tick that was queued before OnDispose released the timer has nothing to do.
+                if (this._checkConnectionStateTimer == null) return;
+                this._checkConnectionStateTimer.Enabled = false;
+            }
             try
             {
                 try
@@ -1754,10 +1761,11 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
                     this._currentStateServiceToApplication,
                     this._currentStateServiceToCore,
                     this._currentStateProxyToService);
-                // Re-enabled even after a failure, so polling continues. After OnDispose has set
-                // the field to null, this line would fail, which is why OnDispose disables and
-                // unhooks the timer first.
-                this._checkConnectionStateTimer.Enabled = true;
+                // Re-enabled even after a failure, so polling continues, unless OnDispose has
+                // released the timer in the meantime; the lock keeps the two apart.
+                lock (this._checkConnectionStateTimerLock)
+                if (this._checkConnectionStateTimer != null)
+                    this._checkConnectionStateTimer.Enabled = true;
             }
         }
 
@@ -1848,6 +1856,9 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             private readonly ReferencesDictionary<TrackEntry> _dictTrackEntryReferences = new ReferencesDictionary<TrackEntry>();
 
             private Timer _objectCacheCleanupTimer;
+
+            // Guards the creation, restart and release of the cleanup timer.
+            private readonly object _timerLock = new object();
             #endregion
 
             #region Public Methods and Operators
@@ -2033,6 +2044,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             /// </summary>
             public void Dispose()
             {
+                lock (this._timerLock)
                 if (this._objectCacheCleanupTimer != null)
                 {
                     this._objectCacheCleanupTimer.Stop();
@@ -2070,6 +2082,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             /// </summary>
             private void SetupTimer()
             {
+                lock (this._timerLock)
                 if (this._objectCacheCleanupTimer == null)
                 {
                     // Guard for none-sense values
@@ -2097,7 +2110,12 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             private void ObjectCacheCleanupTimerTimerOnElapsed(object sender, ElapsedEventArgs elapsedEventArgs)
             {
                 // Don't allow overlapping Timer events - stop the timer temporarily. We don't mind if there is a little delay between iterations of the cache cleanup.
-                this._objectCacheCleanupTimer.Stop();
+                lock (this._timerLock)
+                {
+                    // A tick that was queued before Dispose released the timer has nothing to do.
+                    if (this._objectCacheCleanupTimer == null) return;
+                    this._objectCacheCleanupTimer.Stop();
+                }
                 try
                 {
                     try
@@ -2127,8 +2145,11 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
                 }
                 finally
                 {
-                    // Ensure that the timer is running anyway or we would receive no more events.
-                    this._objectCacheCleanupTimer.Start();
+                    // Ensure that the timer is running anyway or we would receive no more events,
+                    // unless Dispose has released it in the meantime.
+                    lock (this._timerLock)
+                    if (this._objectCacheCleanupTimer != null)
+                        this._objectCacheCleanupTimer.Start();
                 }
             }
             #endregion
@@ -2154,7 +2175,11 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
                 {
                     get
                     {
-                        return this._dictReferences.Keys;
+                        // A copy, so a caller can enumerate it while Add changes the dictionary.
+                        lock (this._dictReferences)
+                        {
+                            return this._dictReferences.Keys.ToList();
+                        }
                     }
                 }
                 #endregion

@@ -17,7 +17,8 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
     {
         /// <summary>
         /// Stores all receiver instances by handed over endpoint address string
-        /// as key.
+        /// as key. Every access locks it, as receivers are added, removed and looked up
+        /// from different threads.
         /// </summary>
         private static readonly Dictionary<string, ReceiverBase> DictionaryInstances =
             new Dictionary<string, ReceiverBase>();
@@ -37,6 +38,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
 
             // A second registration for the same address keeps the first receiver and only logs,
             // so the newer instance is never reached through this table.
+            lock (DictionaryInstances)
             if (!DictionaryInstances.ContainsKey(epa))
             {
                 DictionaryInstances.Add(epa, receiver);
@@ -58,6 +60,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             string epa = strEpa.ToLowerInvariant();
             // Removing an unknown address is not an error; it is logged with the current table
             // contents.
+            lock (DictionaryInstances)
             if (DictionaryInstances.ContainsKey(epa))
             {
                 DictionaryInstances.Remove(epa);
@@ -83,6 +86,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             // address to match, so null is returned.
             if (context != null)
             {
+                lock (DictionaryInstances)
                 try
                 {
                     // The channel's local address is tried first; localhost is replaced so it

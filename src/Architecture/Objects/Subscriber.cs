@@ -241,8 +241,8 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
 
         /// <summary>
         /// Subscribes the endpoint or reuses its existing subscription, and is the overload that
-        /// the non-filter overloads reach. The lookup always uses DefaultTopic, whatever strTopic
-        /// is passed, so reuse is detected only for subscriptions under DefaultTopic.
+        /// the non-filter overloads reach. The lookup uses strTopic, so only a subscription of the
+        /// endpoint under that topic is reused.
         /// </summary>
         public SubscribeResult Subscribe(string strTopic, EndpointAddress endpointAddress, DateTime dtExpires, DeliveryModeType modeType)
         {
@@ -250,27 +250,27 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             var bExists = false;
 
             //Determine if the subscription exists
-            var subscriptionDescriptor = new SubscriptionDescriptor(EndpointAddressAugust2004.FromEndpointAddress(endpointAddress), DefaultTopic);
+            var subscriptionDescriptor = new SubscriptionDescriptor(EndpointAddressAugust2004.FromEndpointAddress(endpointAddress), strTopic);
             var service = GetProxy();
             // The descriptor matches on both endpoint address and topic. Zero matches leads to a
             // new subscription, one match leads to a renewal, and more than one match throws
             // before anything is sent.
             var subscriptions = EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.GetSubscriptions, subscriptionDescriptor);
 
-            // In the reuse branch the result is built from the stored subscription. The dtExpires
-            // and modeType passed by the caller are not used here, so the reused subscription
-            // keeps its own expiry and delivery.
+            // In the reuse branch the subscription is renewed to the caller's dtExpires and the
+            // result is built from the stored subscription. The modeType passed by the caller is
+            // not used here, so the reused subscription keeps its own delivery.
             if(subscriptions.Count == 1)
             {
                 //Renew it...
-                var renewMessage = new RenewRequest(subscriptions[0].Manager.Identifier, new Renew(new Expires(subscriptions[0].Expires)), DefaultTopic);
+                var renewMessage = new RenewRequest(subscriptions[0].Manager.Identifier, new Renew(new Expires(dtExpires)), strTopic);
                 var result2 = EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.Renew, renewMessage);
                 bExists = true;
 
                 // The returned result is assembled locally from the stored manager URI,
-                // identifier, expiry and delivery, with the fourth argument set to true. Only the
-                // subscription part comes from the renew response.
-                result = new SubscribeResult(new SubscriptionManager(subscriptions[0].Manager.Endpoint.Uri, subscriptions[0].Manager.Identifier), new Expires(subscriptions[0].Expires), true, subscriptions[0].Delivery, result2.Body.Subscription);
+                // identifier and delivery and the renewed expiry, with the fourth argument set to
+                // true. Only the subscription part comes from the renew response.
+                result = new SubscribeResult(new SubscriptionManager(subscriptions[0].Manager.Endpoint.Uri, subscriptions[0].Manager.Identifier), new Expires(dtExpires), true, subscriptions[0].Delivery, result2.Body.Subscription);
             }
             else if(subscriptions.Count > 1)
             {
@@ -289,8 +289,8 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
                     Expires = new Expires(dtExpires)
                 };
 
-                // Here the subscription is created under the caller's strTopic. A later call with
-                // the same endpoint finds it again only if strTopic equals DefaultTopic.
+                // Here the subscription is created under the caller's strTopic, where a later call
+                // with the same endpoint and topic finds it again.
                 var message = new SubscribeRequest() {SubscriptionTopic = strTopic, Subscribe = subscribe};
 
                 var result2 = EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.Subscribe, message);

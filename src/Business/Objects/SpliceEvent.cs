@@ -76,8 +76,8 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Business.Objects
 
 		#region Public functions
 		/// <summary>
-		/// Equality is by field values, but GetHashCode uses the contract's own hash, so equal
-		/// events may hash differently.
+		/// Equality is by field values, and GetHashCode hashes the same values, so equal events
+		/// hash alike.
 		/// </summary>
 		public override bool Equals ( object obj )
 		{
@@ -89,7 +89,14 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Business.Objects
 
 		public override int GetHashCode ()
 		{
-			return DataContract != null ? DataContract.GetHashCode () : 0;
+			if ( DataContract == null ) return 0;
+			unchecked {
+				int hash = TableLocation.GetHashCode ();
+				hash = ( hash * 397 ) ^ Track.GetHashCode ();
+				hash = ( hash * 397 ) ^ Division.GetHashCode ();
+				hash = ( hash * 397 ) ^ ( ComponentName != null ? ComponentName.GetHashCode () : 0 );
+				return ( hash * 397 ) ^ SpliceTime.GetHashCode ();
+			}
 		}
 
 		public static bool operator == ( SpliceEvent left, SpliceEvent right )
