@@ -55,7 +55,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             return availTopics;
         }
 
-        internal string[] GetAvailableMontioringTopics()
+        internal string[] GetAvailableMonitoringTopics()
         {
             // Returns a fixed one-element list with no remote call.
             var topics = new string[] {"Siemens_Siplace_OIB_Monitoring"};
@@ -65,7 +65,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
         internal void CreateSubscriptionTopic(string strTopic)
         {
             var service = GetProxy();
-            EndpointCache.DoReliableCallVoid("Monitoring", Factory.Endpoint.Address.ToString(), service.CreateSubscriptionTopic, strTopic);
+            EndpointCache.DoReliableCallVoid(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.CreateSubscriptionTopic, strTopic);
         }
 
         public Subscription[] GetSubscriptions()
@@ -73,20 +73,20 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             // "*" is the search pattern used to list subscriptions across all topics.
             var searchCriteria = new SubscriptionDescriptor("*");
             var service = GetProxy();
-            return EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.GetSubscriptions, searchCriteria).ToArray();
+            return EndpointCache.DoReliableCall(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.GetSubscriptions, searchCriteria).ToArray();
         }
 
         public Subscription[] GetSubscriptions(string strTopic)
         {
             var searchCriteria = new SubscriptionDescriptor(strTopic);
             var service = GetProxy();
-            return EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.GetSubscriptions, searchCriteria).ToArray();
+            return EndpointCache.DoReliableCall(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.GetSubscriptions, searchCriteria).ToArray();
         }
 
         public Subscription[] GetSubscriptions(SubscriptionDescriptor searchCriteria)
         {
             var service = GetProxy();
-            return EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.GetSubscriptions, searchCriteria).ToArray();
+            return EndpointCache.DoReliableCall(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.GetSubscriptions, searchCriteria).ToArray();
         }
 
         public GetStatusResult GetStatus(Identifier id)
@@ -94,49 +94,49 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             var message = new GetStatusRequest(id, new GetStatus());
             var service = GetProxy();
             // Only the body of the response is returned; the message headers are dropped.
-            return EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.GetStatus, message).Body;
+            return EndpointCache.DoReliableCall(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.GetStatus, message).Body;
         }
 
         public GetStatusResult GetStatus(Identifier id, GetStatus status)
         {
             var message = new GetStatusRequest(id, status);
             var service = GetProxy();
-            return EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.GetStatus, message).Body;
+            return EndpointCache.DoReliableCall(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.GetStatus, message).Body;
         }
 
         public GetStatusResponse GetStatus(GetStatusRequest request)
         {
             var service = GetProxy();
 
-            return EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.GetStatus, request);
+            return EndpointCache.DoReliableCall(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.GetStatus, request);
         }
 
         public RenewResponse Renew(RenewRequest request)
         {
             var service = GetProxy();
 
-            return EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.Renew, request);
+            return EndpointCache.DoReliableCall(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.Renew, request);
         }
 
         public PauseResponse Pause(PauseRequest request)
         {
             var service = GetProxy();
 
-            return EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.Pause, request);
+            return EndpointCache.DoReliableCall(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.Pause, request);
         }
 
         public ResumeResponse Resume(ResumeRequest request)
         {
             var service = GetProxy();
 
-            return EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.Resume, request);
+            return EndpointCache.DoReliableCall(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.Resume, request);
         }
 
         public UnsubscribeResponse Unsubscribe(UnsubscribeRequest request)
         {
             var service = GetProxy();
 
-            return EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.Unsubscribe, request);
+            return EndpointCache.DoReliableCall(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.Unsubscribe, request);
         }
 
         public void Unsubscribe(Identifier identifier, string strSubscriptionTopic)
@@ -150,7 +150,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             var service = GetProxy();
             // The response is discarded, so the caller learns of failure only through an
             // exception.
-            EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.Unsubscribe, request);
+            EndpointCache.DoReliableCall(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.Unsubscribe, request);
         }
 
         public void Unsubscribe(Identifier identifier, string strSubscriptionTopic, EndpointAddressAugust2004 endpoint)
@@ -163,14 +163,14 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
                 Body = new Unsubscribe()
             };
             var service = GetProxy();
-            EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.Unsubscribe, request);
+            EndpointCache.DoReliableCall(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.Unsubscribe, request);
         }
 
         public SubscribeResponse Subscribe(SubscribeRequest request)
         {
             var service = GetProxy();
 
-            return EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.Subscribe, request);
+            return EndpointCache.DoReliableCall(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.Subscribe, request);
         }
 
         public SubscribeResult Subscribe(string strTopic, Subscribe subscribe)
@@ -179,7 +179,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             // existing subscription, so calling it twice may create two subscriptions.
             var request = new SubscribeRequest() { SubscriptionTopic = strTopic, Subscribe = subscribe };
             var service = GetProxy();
-            SubscribeResponse result = EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.Subscribe, request);
+            SubscribeResponse result = EndpointCache.DoReliableCall(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.Subscribe, request);
             return result.Body;
         }
 
@@ -255,7 +255,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             // The descriptor matches on both endpoint address and topic. Zero matches leads to a
             // new subscription, one match leads to a renewal, and more than one match throws
             // before anything is sent.
-            var subscriptions = EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.GetSubscriptions, subscriptionDescriptor);
+            var subscriptions = EndpointCache.DoReliableCall(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.GetSubscriptions, subscriptionDescriptor);
 
             // In the reuse branch the subscription is renewed to the caller's dtExpires and the
             // result is built from the stored subscription. The modeType passed by the caller is
@@ -264,13 +264,13 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             {
                 //Renew it...
                 var renewMessage = new RenewRequest(subscriptions[0].Manager.Identifier, new Renew(new Expires(dtExpires)), strTopic);
-                var result2 = EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.Renew, renewMessage);
+                var renewResponse = EndpointCache.DoReliableCall(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.Renew, renewMessage);
                 bExists = true;
 
                 // The returned result is assembled locally from the stored manager URI,
                 // identifier and delivery and the renewed expiry, with the fourth argument set to
                 // true. Only the subscription part comes from the renew response.
-                result = new SubscribeResult(new SubscriptionManager(subscriptions[0].Manager.Endpoint.Uri, subscriptions[0].Manager.Identifier), new Expires(dtExpires), true, subscriptions[0].Delivery, result2.Body.Subscription);
+                result = new SubscribeResult(new SubscriptionManager(subscriptions[0].Manager.Endpoint.Uri, subscriptions[0].Manager.Identifier), new Expires(dtExpires), true, subscriptions[0].Delivery, renewResponse.Body.Subscription);
             }
             else if(subscriptions.Count > 1)
             {
@@ -293,9 +293,9 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
                 // with the same endpoint and topic finds it again.
                 var message = new SubscribeRequest() {SubscriptionTopic = strTopic, Subscribe = subscribe};
 
-                var result2 = EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.Subscribe, message);
+                var subscribeResponse = EndpointCache.DoReliableCall(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.Subscribe, message);
 
-                result = result2.Body;
+                result = subscribeResponse.Body;
             }
 
             return result;
@@ -315,8 +315,8 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
 
         public SubscribeResult Subscribe(XPathFilterAdapter xPathFilterAdapter, EndpointAddress endpointAddress)
         {
-            // CreateXPathMessageFilter is called once per request; the overload at 309 builds its
-            // own filter from the adapter.
+            // CreateXPathMessageFilter is called once per request; the adapter overload that takes
+            // a delivery mode builds its own filter from the adapter.
             return Subscribe(DefaultTopic, xPathFilterAdapter.CreateXPathMessageFilter(), endpointAddress, DateTime.MaxValue.ToUniversalTime());
         }
 
@@ -367,7 +367,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
 
             var message = new SubscribeRequest() { SubscriptionTopic = DefaultTopic, Subscribe = subscribe };
             var service = GetProxy();
-            var result = EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.Subscribe, message);
+            var result = EndpointCache.DoReliableCall(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.Subscribe, message);
             return result.Body;
         }
 
@@ -432,7 +432,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
 
             var message = new SubscribeRequest() { SubscriptionTopic = strTopic, Subscribe = subscribe };
             var service = GetProxy();
-            var result = EndpointCache.DoReliableCall("Monitoring", Factory.Endpoint.Address.ToString(), service.Subscribe, message);
+            var result = EndpointCache.DoReliableCall(ProxyEndpointHelperDictionaryKeys.Monitoring, Factory.Endpoint.Address.ToString(), service.Subscribe, message);
             return result.Body;
         }
     }
