@@ -93,7 +93,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             // known before the instance is registered with MonitoringManager under it.
             try
             {
-                this.Factory = ProxyEndpointHelper.GetChannelFactory<ISiplaceMonitoring>("Monitoring", "*");
+                this.Factory = ProxyEndpointHelper.GetChannelFactory<ISiplaceMonitoring>(ProxyEndpointHelperDictionaryKeys.Monitoring, "*");
 
                 var client = this.GetProxy();
 
@@ -1072,7 +1072,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
                 if (dcDownloadRecipes != null)
                 {
                     oibDownloadRecipes.AddRange(
-                        dcDownloadRecipes.Select(dcDownloadRecip => new DownloadRecipe(dcDownloadRecip)));
+                        dcDownloadRecipes.Select(dcDownloadRecipe => new DownloadRecipe(dcDownloadRecipe)));
                 }
 
                 return oibDownloadRecipes.ToArray();
@@ -1108,7 +1108,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
                 if (dcDownloadRecipes != null)
                 {
                     oibDownloadRecipes.AddRange(
-                        dcDownloadRecipes.Select(dcDownloadRecip => new DownloadRecipe(dcDownloadRecip)));
+                        dcDownloadRecipes.Select(dcDownloadRecipe => new DownloadRecipe(dcDownloadRecipe)));
                 }
 
                 return oibDownloadRecipes.ToArray();
@@ -1276,7 +1276,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
                 if (dcDownloadRecipes != null)
                 {
                     oibDownloadRecipes.AddRange(
-                        dcDownloadRecipes.Select(dcDownloadRecip => new DownloadRecipe(dcDownloadRecip)));
+                        dcDownloadRecipes.Select(dcDownloadRecipe => new DownloadRecipe(dcDownloadRecipe)));
                 }
 
                 return oibDownloadRecipes.ToArray();
@@ -1458,17 +1458,15 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
                         try
                         {
                             ISiplaceMonitoring client = this.GetProxy();
-                            Siemens.Valvirio.Oib.Monitoring.Contracts.Data.Sis.Recipe resultRecipe = 
+                            dcRecipe =
                                 EndpointCache.DoReliableCall
                                 <
-                                    Siemens.Valvirio.Oib.Monitoring.Contracts.Data.Sis.Recipe, ISiplaceMonitoring, Data.Monitoring.MonitoringReference>
+                                    Data.Sis.Recipe, ISiplaceMonitoring, Data.Monitoring.MonitoringReference>
                                 (
                                     ProxyEndpointHelperDictionaryKeys.Monitoring,
                                     this.Factory.Endpoint.Address.ToString(),
                                     client.GetRecipe,
                                     refRecipe);
-
-                            dcRecipe = resultRecipe;
                         }
                         catch (Exception exGetRecipe)
                         {
@@ -1499,7 +1497,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             }
             catch (Exception ex)
             {
-                Logger.DoLog(LogLevel.Error, "Monitoring.GetRecipeInternal({0}): Got exception: {1}", (object)refRecipe.Reference, ex);
+                Logger.DoLog(LogLevel.Error, "Monitoring.GetRecipeInternal({0}): Got exception: {1}", refRecipe.Reference, ex);
                 throw;
             }
         }
@@ -1527,7 +1525,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             }
             catch (Exception ex)
             {
-                Logger.DoLog(LogLevel.Error, "Monitoring.GetStation({0}): Got exception: {1}", (object)dcStation, ex);
+                Logger.DoLog(LogLevel.Error, "Monitoring.GetStation({0}): Got exception: {1}", dcStation, ex);
                 throw;
             }
         }
@@ -1575,7 +1573,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             }
             catch (Exception ex)
             {
-                Logger.DoLog(LogLevel.Error, "Monitoring.GetStation({0}): Got exception: {1}", (object)nStationId, ex);
+                Logger.DoLog(LogLevel.Error, "Monitoring.GetStation({0}): Got exception: {1}", nStationId, ex);
                 throw;
             }
         }
@@ -2048,7 +2046,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
                 if (this._objectCacheCleanupTimer != null)
                 {
                     this._objectCacheCleanupTimer.Stop();
-                    this._objectCacheCleanupTimer.Elapsed -= this.ObjectCacheCleanupTimerTimerOnElapsed;
+                    this._objectCacheCleanupTimer.Elapsed -= this.ObjectCacheCleanupTimerOnElapsed;
                     this._objectCacheCleanupTimer = null;
                 }
 
@@ -2097,7 +2095,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
 
                     this._objectCacheCleanupTimer = new Timer(ClearObjectCacheFrequency.TotalMilliseconds);
 
-                    this._objectCacheCleanupTimer.Elapsed += this.ObjectCacheCleanupTimerTimerOnElapsed;
+                    this._objectCacheCleanupTimer.Elapsed += this.ObjectCacheCleanupTimerOnElapsed;
                     this._objectCacheCleanupTimer.Start();
                 }
             }
@@ -2107,7 +2105,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
             /// and count threshold. A value changed in between therefore takes effect at the next
             /// tick.
             /// </summary>
-            private void ObjectCacheCleanupTimerTimerOnElapsed(object sender, ElapsedEventArgs elapsedEventArgs)
+            private void ObjectCacheCleanupTimerOnElapsed(object sender, ElapsedEventArgs elapsedEventArgs)
             {
                 // Don't allow overlapping Timer events - stop the timer temporarily. We don't mind if there is a little delay between iterations of the cache cleanup.
                 lock (this._timerLock)
