@@ -91,30 +91,30 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Architecture.Objects
                 {
                     // The channel's local address is tried first; localhost is replaced so it
                     // matches the form used at registration.
-                    string epa1 = EndpointHelper.ReplaceLocalhost(
+                    string localEpa = EndpointHelper.ReplaceLocalhost(
                         OperationContext.Current.Channel.LocalAddress.ToString().ToLowerInvariant());
-                    if (!DictionaryInstances.ContainsKey(epa1))
+                    if (!DictionaryInstances.ContainsKey(localEpa))
                     {
                         // Fallback to the message's To header, which can differ from the channel
                         // address, for example behind a host name alias.
-                        var epa2 = EndpointHelper.ReplaceLocalhost(
+                        var toEpa = EndpointHelper.ReplaceLocalhost(
                             OperationContext.Current.IncomingMessageHeaders.To.ToString().ToLowerInvariant());
-                        if (!DictionaryInstances.ContainsKey(epa2))
+                        if (!DictionaryInstances.ContainsKey(toEpa))
                         {
-                            Logger.DoLog(Logger.LogLevel.Warning, "GetReceiverInstanceForCurrentCall() called, found neither {0} nor {1} in DictionaryInstances: {2}!", epa1, epa2, DictionaryInstances.Log());
+                            Logger.DoLog(Logger.LogLevel.Warning, "GetReceiverInstanceForCurrentCall() called, found neither {0} nor {1} in DictionaryInstances: {2}!", localEpa, toEpa, DictionaryInstances.Log());
                             return null;
                         }
                         else
                         {
-                            Logger.DoLog(Logger.LogLevel.Information, "GetReceiverInstanceForCurrentCall did not find OperationContext.Current.Channel.LocalAddress: {0} in DictionaryInstances:{1}, but found OperationContext.Current.IncomingMessageHeaders.To:{2}", epa1, DictionaryInstances.Log(), epa2 );
+                            Logger.DoLog(Logger.LogLevel.Information, "GetReceiverInstanceForCurrentCall did not find OperationContext.Current.Channel.LocalAddress: {0} in DictionaryInstances:{1}, but found OperationContext.Current.IncomingMessageHeaders.To:{2}", localEpa, DictionaryInstances.Log(), toEpa );
                             // Found only by the To header; logged at information level so address
                             // mismatches remain visible.
-                            return DictionaryInstances[epa2];
+                            return DictionaryInstances[toEpa];
                         }
                     }
                     else
                     {
-                            return DictionaryInstances[epa1];
+                            return DictionaryInstances[localEpa];
                     }
                 }
                 catch (Exception ex)
