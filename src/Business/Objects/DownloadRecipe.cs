@@ -45,7 +45,7 @@ namespace Cyretix.As.Oib.Monitoring.Proxy.Business.Objects
 					CheckAndSetOwningInstance();
 					if (MonitoringInstance == null)
 					{
-						Logger.DoLog(LogLevel.High, string.Format("Recipe getter, could not assign correct monitoring instance since HostName is empty"));
+						Logger.DoLog(LogLevel.High, "Recipe getter, could not assign correct monitoring instance since HostName is empty");
 					}
 					// The recipe is built even without an owning instance, so it may lack that
 					// context; a null _data throws here.
